@@ -1,0 +1,7 @@
+namespace Shared.Data.Entities;
+
+public class UOM
+{
+    public Guid? Id { get; set; }
+    public string Name { get; set; } = string.Empty;
+}

@@ -1,0 +1,30 @@
+using Bunit;
+using MudBlazor;
+using Shared.Data.Entities;
+using Shared.Data.Filters;
+
+namespace Server.Client.Dialogs.Tests;
+
+public class SupplierSearchDialogTests : DialogTest
+{
+    [Fact]
+    public async Task SearchListsMatchingSuppliersAndConfirmReturnsTheChosenOne()
+    {
+        Backend.Suppliers.Add(new Supplier { Id = Guid.NewGuid(), Code = "F002", Name = "Quinta do Vale" });
+        Backend.Suppliers.Add(new Supplier { Id = Guid.NewGuid(), Code = "F001", Name = "Aviário Central" });
+        Backend.Suppliers.Add(new Supplier { Id = Guid.NewGuid(), Code = "F003", Name = "Ovos do Vale" });
+
+        var dialog = await OpenAsync<SupplierSearchDialog>(new DialogParameters { ["SupplierFilter"] = new SupplierFilter() });
+        Page.WaitForAssertion(() => Assert.Equal(3, Page.FindAll("tbody tr").Count));
+
+        Page.Find(".mud-toolbar input").Input("vale");
+        Page.WaitForAssertion(() => Assert.Equal(["F002", "F003"], Page.FindAll("tbody tr td:first-child").Select(td => td.TextContent)));
+        Assert.True(Button("Confirmar").HasAttribute("disabled"));
+
+        Page.FindAll("tbody tr")[1].Click();
+        Button("Confirmar").Click();
+
+        var result = await dialog.Result;
+        Assert.Equal("Ovos do Vale", ((Supplier)result!.Data!).Name);
+    }
+}
