@@ -17,6 +17,8 @@ public class ProductSearchDialog : ComponentBase
     private List<ProductModel> products { get; set; } = new();
     [Inject] private IProductService ProductService { get; set; } = default!;
     [Inject] private IInventoryService InventoryService { get; set; } = default!;
+    private MudTable<ProductModel>? _table;
+    private string? _searchTerm;
 
     protected override void BuildRenderTree(RenderTreeBuilder builder)
     {
@@ -51,6 +53,10 @@ public class ProductSearchDialog : ComponentBase
                 toolbar.AddComponentParameter(24, "AdornmentIcon", Icons.Material.Filled.Search);
                 toolbar.AddComponentParameter(25, "IconSize", Size.Medium);
                 toolbar.AddComponentParameter(26, "Class", "mt-0");
+                toolbar.AddComponentParameter(79, "ValueChanged", EventCallback.Factory.Create<string>(this, OnSearchChanged));
+                toolbar.AddComponentParameter(80, "Immediate", true);
+                toolbar.AddComponentParameter(81, "DebounceInterval", 300d);
+                toolbar.AddComponentParameter(82, "Clearable", true);
                 toolbar.CloseComponent();
             }));
             content.AddAttribute(27, "HeaderContent", (RenderFragment)(header =>
@@ -99,6 +105,7 @@ public class ProductSearchDialog : ComponentBase
                 pager.AddComponentParameter(65, "InfoFormat", "{first_item}-{last_item} de {all_items}");
                 pager.CloseComponent();
             }));
+            content.AddComponentReferenceCapture(83, component => _table = (MudTable<ProductModel>)component);
             content.CloseComponent();
         }));
         builder.AddAttribute(66, "DialogActions", (RenderFragment)(actions =>
@@ -123,10 +130,24 @@ public class ProductSearchDialog : ComponentBase
         await Task.CompletedTask;
     }
 
+    private async Task OnSearchChanged(string value)
+    {
+        _searchTerm = value;
+        if (_table is not null)
+        {
+            await _table.ReloadServerData();
+        }
+    }
+
     private async Task<TableData<ProductModel>> ServerReload(TableState state, CancellationToken token)
     {
         // Load products from the service
         List<Product> data = await ProductService.GetAllAsync(ProductFilter);
+        if (!string.IsNullOrEmpty(_searchTerm))
+        {
+            data = data.Where(p => p.Reference.Contains(_searchTerm, StringComparison.OrdinalIgnoreCase)
+                                   || p.Name.Contains(_searchTerm, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
         List<Guid> productIds = data.Select(p => p.Id!.Value).ToList();
 
         // Load current stock for all products
