@@ -56,7 +56,7 @@ public class ProductionMovementDialog : ComponentBase
                     item.AddComponentParameter(24, "ReadOnly", true);
                     item.AddComponentParameter(25, "Disabled", true);
                     item.AddComponentParameter(26, "Label", "Armazem Destino");
-                    item.AddComponentParameter(27, "Value", DestinationLocation.Name);
+                    item.AddComponentParameter(27, "Value", DestinationLocation?.Name);
                     item.AddComponentParameter(28, "ValueChanged", EventCallback.Factory.Create<string>(this, value => { DestinationLocation.Name = value; }));
                     item.CloseComponent();
                 }));
