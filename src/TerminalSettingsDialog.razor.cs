@@ -234,6 +234,15 @@ namespace Server.Client.Dialogs
 
         void Cancel() => MudDialog.Close();
 
-        void Confirm() => MudDialog.Close();
+        void Confirm()
+        {
+            Terminal.DocumentPrinterTerminalId = SelectedDocumentTerminalPrinter?.TerminalId;
+            Terminal.DocumentPrinter = SelectedDocumentTerminalPrinter?.Name;
+            Terminal.PalletLabelPrinterTerminalId = SelectedPalletLabelTerminalPrinter?.TerminalId;
+            Terminal.PalletLabelPrinter = SelectedPalletLabelTerminalPrinter?.Name;
+            Terminal.PackagingLabelPrinterTerminalId = SelectedPackagingLabelTerminalPrinter?.TerminalId;
+            Terminal.PackagingLabelPrinter = SelectedPackagingLabelTerminalPrinter?.Name;
+            MudDialog.Close();
+        }
     }
 }

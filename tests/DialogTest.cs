@@ -1,6 +1,8 @@
 using AngleSharp.Dom;
 using Bunit;
+using Bunit.Rendering;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using MudBlazor.Services;
@@ -47,8 +49,33 @@ public abstract class DialogTest : IAsyncLifetime
         return await Page.InvokeAsync(() => dialogService.ShowAsync<TDialog>(null, parameters));
     }
 
-    protected IElement Button(string text) =>
-        Page.FindAll("button").Single(button => button.TextContent.Trim() == text);
+    protected IElement Button(string text, int index = 0) =>
+        Page.FindAll("button").Where(button => button.TextContent.Trim() == text).ElementAt(index);
+
+    // MudBlazor renders again on its own timers, which can replace an element's handler between finding
+    // and firing it: the element is then found again.
+    protected async Task FireAsync(Func<IElement> find, Func<IElement, Task> fire)
+    {
+        for (var attempt = 1; ; attempt++)
+        {
+            try
+            {
+                await fire(find());
+                return;
+            }
+            catch (UnknownEventHandlerIdException) when (attempt < 10)
+            {
+                await Task.Delay(50);
+            }
+        }
+    }
+
+    protected Task ClickAsync(Func<IElement> find) => FireAsync(find, element => element.ClickAsync(new MouseEventArgs()));
+
+    protected Task ClickAsync(string button) => ClickAsync(() => Button(button));
+
+    protected Task InputAsync(string selector, string value) =>
+        FireAsync(() => Page.Find(selector), element => element.InputAsync(new ChangeEventArgs { Value = value }));
 
     public Task InitializeAsync() => Task.CompletedTask;
 

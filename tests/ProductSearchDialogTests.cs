@@ -19,11 +19,11 @@ public class ProductSearchDialogTests : DialogTest
         Page.WaitForAssertion(() => Assert.Equal(["OV-L|Ovos Classe L|99.5", "TAB30|Tabuleiro 30|7"],
             Page.FindAll("tbody tr").Select(tr => string.Join("|", tr.QuerySelectorAll("td").Select(td => td.TextContent)))));
 
-        Page.Find(".mud-toolbar input").Input("tab");
+        await InputAsync(".mud-toolbar input", "tab");
         Page.WaitForAssertion(() => Assert.Equal(["TAB30"], Page.FindAll("tbody tr td:first-child").Select(td => td.TextContent)));
 
-        Page.Find("tbody tr").Click();
-        Button("Confirmar").Click();
+        await ClickAsync(() => Page.Find("tbody tr"));
+        await ClickAsync("Confirmar");
 
         var result = await dialog.Result;
         Assert.Same(trays, result!.Data);

@@ -20,8 +20,8 @@ public class ProductionMovementDialogTests : DialogTest
         var dialog = await OpenAsync<ProductionMovementDialog>(Parameters(new Location { Name = "Armazém 1" }, cancelable: false));
         Assert.DoesNotContain(Page.FindAll("button"), button => button.TextContent.Trim() == "Cancelar");
 
-        Page.Find("input[inputmode=decimal]").Input("12.5");
-        Button("Confirmar").Click();
+        await InputAsync("input[inputmode=decimal]", "12.5");
+        await ClickAsync("Confirmar");
 
         var result = await dialog.Result;
         Assert.Equal(12.5m, result!.Data);
@@ -32,7 +32,7 @@ public class ProductionMovementDialogTests : DialogTest
     {
         var dialog = await OpenAsync<ProductionMovementDialog>(Parameters(new Location { Name = "Armazém 1" }, cancelable: true));
 
-        Button("Cancelar").Click();
+        await ClickAsync("Cancelar");
 
         Assert.True((await dialog.Result)!.Canceled);
     }
@@ -45,7 +45,7 @@ public class ProductionMovementDialogTests : DialogTest
         Page.WaitForAssertion(() => Assert.Contains("Parâmetro obrigatório ausente.", Page.Markup));
         Assert.Contains(Page.FindAll(".mud-dialog-title"), title => title.TextContent.Trim() == "Erro");
 
-        Button("OK").Click();
+        await ClickAsync("OK");
         Assert.Null((await dialog.Result)!.Data);
     }
 }

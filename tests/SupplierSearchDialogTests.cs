@@ -17,12 +17,12 @@ public class SupplierSearchDialogTests : DialogTest
         var dialog = await OpenAsync<SupplierSearchDialog>(new DialogParameters { ["SupplierFilter"] = new SupplierFilter() });
         Page.WaitForAssertion(() => Assert.Equal(3, Page.FindAll("tbody tr").Count));
 
-        Page.Find(".mud-toolbar input").Input("vale");
+        await InputAsync(".mud-toolbar input", "vale");
         Page.WaitForAssertion(() => Assert.Equal(["F002", "F003"], Page.FindAll("tbody tr td:first-child").Select(td => td.TextContent)));
         Assert.True(Button("Confirmar").HasAttribute("disabled"));
 
-        Page.FindAll("tbody tr")[1].Click();
-        Button("Confirmar").Click();
+        await ClickAsync(() => Page.FindAll("tbody tr")[1]);
+        await ClickAsync("Confirmar");
 
         var result = await dialog.Result;
         Assert.Equal("Ovos do Vale", ((Supplier)result!.Data!).Name);

@@ -8,4 +8,6 @@ public class Lot
     public DateTime? LayDate { get; set; }
     public string? EggProducerCode { get; set; }
     public string? SupplierLotCode { get; set; }
+
+    public override string ToString() => Code;
 }

@@ -5,4 +5,6 @@ public class TerminalPrinter
     public Guid? Id { get; set; }
     public Guid? TerminalId { get; set; }
     public string Name { get; set; } = string.Empty;
+
+    public override string ToString() => Name;
 }

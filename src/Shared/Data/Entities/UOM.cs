@@ -4,4 +4,6 @@ public class UOM
 {
     public Guid? Id { get; set; }
     public string Name { get; set; } = string.Empty;
+
+    public override string ToString() => Name;
 }
