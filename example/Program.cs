@@ -1,8 +1,6 @@
 using Example.Components;
 using MudBlazor.Services;
-using Reporting.Interfaces;
 using Shared.Data.Entities;
-using Shared.Interfaces;
 using Stubs;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -43,14 +41,7 @@ backend.ReportFiles.AddRange([
     new ReportFile { Id = "caixa", Name = "Etiqueta Caixa", TypeId = "packagingLabels" }]);
 
 builder.Services.AddSingleton(backend);
-builder.Services.AddSingleton<IUOMService>(backend);
-builder.Services.AddSingleton<ILotService>(backend);
-builder.Services.AddSingleton<IHandlingUnitTypeService>(backend);
-builder.Services.AddSingleton<ISupplierService>(backend);
-builder.Services.AddSingleton<IProductService>(backend);
-builder.Services.AddSingleton<IInventoryService>(backend);
-builder.Services.AddSingleton<ITerminalPrinterService>(backend);
-builder.Services.AddSingleton<IReportFileService>(backend);
+backend.AddTo(builder.Services);
 
 var app = builder.Build();
 app.UseAntiforgery();

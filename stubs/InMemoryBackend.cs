@@ -1,5 +1,6 @@
 // Stand-in for the application's server API and database, which are not in this repository:
 // the eight services the dialogs are handed, kept in memory over lists that the caller fills.
+using Microsoft.Extensions.DependencyInjection;
 using Reporting.Interfaces;
 using Shared.Common.Models;
 using Shared.Data.Entities;
@@ -19,6 +20,19 @@ public class InMemoryBackend : IUOMService, ILotService, IHandlingUnitTypeServic
     public List<(Guid ProductId, decimal Quantity)> StockMovements { get; } = new();
     public List<TerminalPrinter> TerminalPrinters { get; } = new();
     public List<ReportFile> ReportFiles { get; } = new();
+
+    // Hands this backend in as each of the services the dialogs inject.
+    public void AddTo(IServiceCollection services)
+    {
+        services.AddSingleton<IUOMService>(this);
+        services.AddSingleton<ILotService>(this);
+        services.AddSingleton<IHandlingUnitTypeService>(this);
+        services.AddSingleton<ISupplierService>(this);
+        services.AddSingleton<IProductService>(this);
+        services.AddSingleton<IInventoryService>(this);
+        services.AddSingleton<ITerminalPrinterService>(this);
+        services.AddSingleton<IReportFileService>(this);
+    }
 
     Task<List<UOM>> IUOMService.GetAllAsync() => Task.FromResult(UOMs.ToList());
 

@@ -6,8 +6,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using MudBlazor;
 using MudBlazor.Services;
-using Reporting.Interfaces;
-using Shared.Interfaces;
 using Stubs;
 
 namespace Server.Client.Dialogs.Tests;
@@ -24,14 +22,7 @@ public abstract class DialogTest : IAsyncLifetime
     {
         Context.JSInterop.Mode = JSRuntimeMode.Loose;
         Context.Services.AddMudServices();
-        Context.Services.AddSingleton<IUOMService>(Backend);
-        Context.Services.AddSingleton<ILotService>(Backend);
-        Context.Services.AddSingleton<IHandlingUnitTypeService>(Backend);
-        Context.Services.AddSingleton<ISupplierService>(Backend);
-        Context.Services.AddSingleton<IProductService>(Backend);
-        Context.Services.AddSingleton<IInventoryService>(Backend);
-        Context.Services.AddSingleton<ITerminalPrinterService>(Backend);
-        Context.Services.AddSingleton<IReportFileService>(Backend);
+        Backend.AddTo(Context.Services);
     }
 
     protected async Task<IDialogReference> OpenAsync<TDialog>(DialogParameters parameters) where TDialog : IComponent
