@@ -352,7 +352,7 @@ namespace Server.Client.Dialogs
             if (Document == null || DocumentLine == null || DocumentLineAllocation == null)
             {
                 Snackbar.Add("Erro interno", Severity.Error, c => c.SnackbarVariant = Variant.Filled);
-                MudDialog.Close();
+                MudDialog.Cancel();
                 return;
             }
 
@@ -464,7 +464,7 @@ namespace Server.Client.Dialogs
             StateHasChanged();
         }
 
-        private void Cancel() => MudDialog.Close();
+        private void Cancel() => MudDialog.Cancel();
 
         private void Confirm() => MudDialog.Close(DialogResult.Ok(DocumentLineAllocation));
     }

@@ -193,7 +193,7 @@ public class ProductSearchDialog : ComponentBase
 
     private void Cancel()
     {
-        MudDialog.Close();
+        MudDialog.Cancel();
     }
 
     private void Confirm()

@@ -108,7 +108,7 @@ public class ProductionMovementDialog : ComponentBase
         if (DestinationLocation is null)
         {
             await DialogService.ShowMessageBox("Erro", "Parâmetro obrigatório ausente.");
-            MudDialog.Close();
+            MudDialog.Cancel();
         }
     }
 

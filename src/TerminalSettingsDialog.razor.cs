@@ -26,6 +26,7 @@ namespace Server.Client.Dialogs
         public List<ReportFile> DocumentReports = new List<ReportFile>();
         public List<ReportFile> PalletLabelReports = new List<ReportFile>();
         public List<ReportFile> PackagingLabelReports = new List<ReportFile>();
+        private (string?, int, string?, int, string?, int) OriginalReports;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -159,6 +160,8 @@ namespace Server.Client.Dialogs
 
         protected override async Task OnInitializedAsync()
         {
+            OriginalReports = (Terminal.DocumentReport, Terminal.DocumentNumCopies, Terminal.PalletLabelReport, Terminal.PalletLabelNumCopies,
+                Terminal.PackagingLabelReport, Terminal.PackagingLabelNumCopies);
             await Task.WhenAll(
                 RefreshTerminalPrinters(),
                 RefreshDocumentReports(),
@@ -232,7 +235,12 @@ namespace Server.Client.Dialogs
             StateHasChanged();
         }
 
-        void Cancel() => MudDialog.Close();
+        void Cancel()
+        {
+            (Terminal.DocumentReport, Terminal.DocumentNumCopies, Terminal.PalletLabelReport, Terminal.PalletLabelNumCopies,
+                Terminal.PackagingLabelReport, Terminal.PackagingLabelNumCopies) = OriginalReports;
+            MudDialog.Cancel();
+        }
 
         void Confirm()
         {

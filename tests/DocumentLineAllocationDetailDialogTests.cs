@@ -52,6 +52,18 @@ public class DocumentLineAllocationDetailDialogTests : DialogTest
     }
 
     [Fact]
+    public async Task CancelClosesAsCanceled()
+    {
+        var product = new Product { Id = Guid.NewGuid(), Name = "Tabuleiro 30", StockTrackingType = new StockTrackingType { Code = "none" } };
+        var dialog = await OpenAsync(OperationType.Incoming, product, new DocumentLineAllocation { Product = product, Quantity = 4 }, []);
+        Page.WaitForAssertion(() => Assert.NotNull(Button("+1")));
+
+        await ClickAsync("Cancelar");
+
+        Assert.True((await dialog.Result)!.Canceled);
+    }
+
+    [Fact]
     public async Task OutgoingLotProductOffersItsLotsAndPacksOntoTheNextSscc()
     {
         var product = new Product { Id = Guid.NewGuid(), Name = "Ovoproduto", ProductType = new ProductType { Code = "liquid" }, StockTrackingType = TrackedByLot };
@@ -111,7 +123,7 @@ public class DocumentLineAllocationDetailDialogTests : DialogTest
             ["Document"] = null, ["DocumentLine"] = null, ["DocumentLineAllocation"] = null, ["HandlingUnits"] = null
         });
 
-        Assert.Null((await dialog.Result)!.Data);
+        Assert.True((await dialog.Result)!.Canceled);
         Page.WaitForAssertion(() => Assert.Contains("Erro interno", Page.Find(".mud-snackbar").TextContent));
     }
 }

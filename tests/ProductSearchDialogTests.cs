@@ -28,4 +28,14 @@ public class ProductSearchDialogTests : DialogTest
         var result = await dialog.Result;
         Assert.Same(trays, result!.Data);
     }
+
+    [Fact]
+    public async Task CancelClosesAsCanceled()
+    {
+        var dialog = await OpenAsync<ProductSearchDialog>(new DialogParameters { ["ProductFilter"] = new ProductFilter() });
+
+        await ClickAsync("Cancelar");
+
+        Assert.True((await dialog.Result)!.Canceled);
+    }
 }

@@ -46,6 +46,6 @@ public class ProductionMovementDialogTests : DialogTest
         Assert.Contains(Page.FindAll(".mud-dialog-title"), title => title.TextContent.Trim() == "Erro");
 
         await ClickAsync("OK");
-        Assert.Null((await dialog.Result)!.Data);
+        Assert.True((await dialog.Result)!.Canceled);
     }
 }

@@ -49,4 +49,20 @@ public class TerminalSettingsDialogTests : DialogTest
         Assert.Equal((warehouse, "Zebra Cais", "palete"), (terminal.PalletLabelPrinterTerminalId, terminal.PalletLabelPrinter, terminal.PalletLabelReport));
         Assert.Equal((null, null, "caixa"), (terminal.PackagingLabelPrinterTerminalId, terminal.PackagingLabelPrinter, terminal.PackagingLabelReport));
     }
+
+    [Fact]
+    public async Task CancelClosesAsCanceledAndLeavesTheTerminalAsItWas()
+    {
+        Backend.ReportFiles.Add(new ReportFile { Id = "guia", Name = "Guia de Remessa", TypeId = "documents" });
+        var terminal = new Terminal { DocumentNumCopies = 1 };
+
+        var dialog = await OpenAsync<TerminalSettingsDialog>(new DialogParameters { ["Terminal"] = terminal });
+        Assert.Equal(["Guia de Remessa"], await OpenSelectAsync(1));
+        await ChooseAsync("Guia de Remessa");
+        await InputAsync("input[type=number]", "3");
+        await ClickAsync("Cancelar");
+
+        Assert.True((await dialog.Result)!.Canceled);
+        Assert.Equal((null, 1), (terminal.DocumentReport, terminal.DocumentNumCopies));
+    }
 }
