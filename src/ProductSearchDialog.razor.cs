@@ -112,12 +112,12 @@ public class ProductSearchDialog : ComponentBase
         {
             actions.OpenComponent<MudButton>(67);
             actions.AddComponentParameter(68, "Color", Color.Primary);
-            actions.AddComponentParameter(69, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)Cancel));
+            actions.AddComponentParameter(69, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Cancel));
             actions.AddAttribute(70, "ChildContent", (RenderFragment)(text => text.AddContent(71, "Cancelar")));
             actions.CloseComponent();
             actions.OpenComponent<MudButton>(73);
             actions.AddComponentParameter(74, "Color", Color.Primary);
-            actions.AddComponentParameter(75, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)Confirm));
+            actions.AddComponentParameter(75, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Confirm));
             actions.AddComponentParameter(76, "Disabled", selectedProduct is null);
             actions.AddAttribute(77, "ChildContent", (RenderFragment)(text => text.AddContent(78, "Confirmar")));
             actions.CloseComponent();

@@ -95,7 +95,7 @@ public class ProductionMovementDialog : ComponentBase
             }
             actions.OpenComponent<MudButton>(50);
             actions.AddComponentParameter(51, "Color", Color.Primary);
-            actions.AddComponentParameter(52, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)Confirm));
+            actions.AddComponentParameter(52, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Confirm));
             actions.AddAttribute(53, "ChildContent", (RenderFragment)(text => text.AddContent(54, "Confirmar")));
             actions.CloseComponent();
         }));
