@@ -363,7 +363,7 @@ namespace Server.Client.Dialogs
                     ProductId = DocumentLineAllocation.Product.Id!.Value
                 };
                 Lots = await LotService.GetAllAsync(lotFilter);
-                if (DocumentLineAllocation.Lot != null) DocumentLineAllocation.Lot = Lots.FirstOrDefault(u => u.Id == DocumentLineAllocation.Lot.Id);
+                if (DocumentLineAllocation.Lot != null) DocumentLineAllocation.Lot = Lots.FirstOrDefault(lot => lot.Id == DocumentLineAllocation.Lot.Id);
             }
             var handlingUnitTypes = await HandlingUnitTypeService.GetAllAsync();
             _palletHandlingUnitType = handlingUnitTypes.First(hut => hut.Code == HandlingUnitType.Pallet);
@@ -383,10 +383,10 @@ namespace Server.Client.Dialogs
             };
 
             var parameters = new DialogParameters<EggProducerCodeDialog> { };
-            var obj = await (await DialogService.ShowAsync<EggProducerCodeDialog>(null, parameters, options)).Result;
-            if (obj != null)
-                if (obj.Data is string eggProducer)
-                    return eggProducer;
+            var result = await (await DialogService.ShowAsync<EggProducerCodeDialog>(null, parameters, options)).Result;
+            if (result != null)
+                if (result.Data is string eggProducerCode)
+                    return eggProducerCode;
 
             return null;
         }
@@ -454,7 +454,7 @@ namespace Server.Client.Dialogs
                 EggProducerCode = eggProducerCode
             };
 
-            var supplier = await SupplierService.FindByIdAsync(Document.Supplier.Id.Value, SupplierUtil.Includes); ;
+            var supplier = await SupplierService.FindByIdAsync(Document.Supplier.Id.Value, SupplierUtil.Includes);
             supplier.SupplierLayingHouses.Add(newSupplierLayingHouse);
             await SupplierService.UpdateAsync(supplier);
 
