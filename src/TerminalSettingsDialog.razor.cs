@@ -204,15 +204,15 @@ namespace Server.Client.Dialogs
             }
             if (selectedDocumentTerminalPrinterId != null)
             {
-                SelectedDocumentTerminalPrinter = TerminalPrinters.FirstOrDefault(u => u.Id == selectedDocumentTerminalPrinterId);
+                SelectedDocumentTerminalPrinter = TerminalPrinters.FirstOrDefault(tp => tp.Id == selectedDocumentTerminalPrinterId);
             }
             if (selectedPalletLabelTerminalPrinterId != null)
             {
-                SelectedPalletLabelTerminalPrinter = TerminalPrinters.FirstOrDefault(u => u.Id == selectedPalletLabelTerminalPrinterId);
+                SelectedPalletLabelTerminalPrinter = TerminalPrinters.FirstOrDefault(tp => tp.Id == selectedPalletLabelTerminalPrinterId);
             }
             if (selectedPackagingLabelTerminalPrinterId != null)
             {
-                SelectedPackagingLabelTerminalPrinter = TerminalPrinters.FirstOrDefault(u => u.Id == selectedPackagingLabelTerminalPrinterId);
+                SelectedPackagingLabelTerminalPrinter = TerminalPrinters.FirstOrDefault(tp => tp.Id == selectedPackagingLabelTerminalPrinterId);
             }
             StateHasChanged();
         }
